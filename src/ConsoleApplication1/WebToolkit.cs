@@ -99,10 +99,10 @@ namespace ConsoleApplication1
             UrlInfo info = ParseURL(url);
             // The path and "?" are always sent, giving a trailing "?" when there is no query.
             string body = string.Format("GET {0}?{1} HTTP/1.1\r\n"
-                + "Accept: */*\r\n Accept-Language zh-cn \r\n"
+                + "Accept: */*\r\nAccept-Language: zh-cn\r\n"
                 + "User-Agent: Nozilla/4.0 (Compatible; "
                 + "MSIE 6.0; Windows NT 5.1; .NET CLR 1.0.3705; .NET CLR 1.1.4322;)\r\n"
-                + "Host: {2}:{3}\r\n Connection: Close\r\n\r\n", info.File, info.Body, info.Host, info.Port);//Get 头信息
+                + "Host: {2}:{3}\r\nConnection: Close\r\n\r\n", info.File, info.Body, info.Host, info.Port);//Get 头信息
             string res = GetResponse(info.Host, info.Port, body, encode); //获取源码
             //获取响应体文本
             res = res.Substring(res.IndexOf("\r\n\r\n") + 4);
@@ -116,7 +116,7 @@ namespace ConsoleApplication1
             // The query part of the URL is sent as the form body, its character count as
             // Content-Length.
             string body = string.Format("POST {0} HTTP/1.1\r\n"
-                + "Host: {1}:{2}\r\n Content-Length: {3}\r\n"
+                + "Host: {1}:{2}\r\nContent-Length: {3}\r\n"
                 + "Content-Type: application/x-www-form-urlencoded\r\n"
                 + "Accept-Language: zh-cn\r\nConnection: close\r\n\r\n{4}", info.File, info.Host, info.Port, info.Body.Length, info.Body);
             // The full response, headers included, is returned.
