@@ -1,0 +1,54 @@
+using System.IO;
+using Xunit;
+
+namespace ConsoleApplication1.Tests
+{
+    /// <summary>get, post and download through Program.Main.</summary>
+    public class CommandTests : TestBase
+    {
+        [Fact]
+        public void GetPrintsTheBody()
+        {
+            string output;
+            Assert.Equal(0, Run(out output, "get", Url + "/intro.html"));
+            Assert.StartsWith("<html>", output);
+            Assert.Contains("一个少年走进深山", output);
+        }
+
+        [Fact]
+        public void PostSendsTheQueryAsTheForm()
+        {
+            string output;
+            Assert.Equal(0, Run(out output, "post", Url + "/echo?name=abc&page=2"));
+            Assert.Contains("HTTP/1.1 200", output);
+            Assert.Contains("form: name=abc&page=2", output);
+        }
+
+        [Fact]
+        public void DownloadInPiecesWritesTheServedFile()
+        {
+            string output;
+            Assert.Equal(0, Run(out output, "download", Url + "/book/3.html", "3.html", "3"));
+            Assert.Equal(File.ReadAllBytes(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "site", "book", "3.html")), File.ReadAllBytes("3.html"));
+        }
+
+        [Fact]
+        public void DownloadOfAMissingPathWritesNoFile()
+        {
+            string output;
+            Assert.Equal(1, Run(out output, "download", Url + "/book/none.html", "none.html", "3"));
+            Assert.Contains("404", output);
+            Assert.False(File.Exists("none.html"));
+        }
+
+        [Fact]
+        public void NoOrUnknownCommandPrintsTheUsage()
+        {
+            string output;
+            Assert.Equal(1, Run(out output));
+            Assert.Contains("chapter LISTURL RULES INDEX", output);
+            Assert.Equal(1, Run(out output, "fly", "away"));
+            Assert.Contains("chapter LISTURL RULES INDEX", output);
+        }
+    }
+}

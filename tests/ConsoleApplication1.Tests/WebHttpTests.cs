@@ -1,0 +1,59 @@
+using NovelReader;
+using SiteThiefWeb;
+using Xunit;
+
+namespace ConsoleApplication1.Tests
+{
+    /// <summary>Page download: redirects, gzip and charsets, and the HTML and URL helpers.</summary>
+    public class WebHttpTests : TestBase
+    {
+        [Fact]
+        public void ARedirectIsFollowedToTheFinalPage()
+        {
+            网页类 page = WebHttp.获取HTMLobjWithIE(Url + "/redirect.html");
+            Assert.Equal(302, page.OriginalStatusCode);
+            Assert.Equal(200, page.RedirectStatusCode);
+            Assert.Contains("一个少年走进深山", page.Html);
+        }
+
+        [Fact]
+        public void TheGbkChapterDecodes()
+        {
+            网页类 page = WebHttp.获取HTMLobjWithGoogle(Url + "/book/3.html");
+            Assert.Equal(200, page.OriginalStatusCode);
+            Assert.Contains("天黑以后下起了大雨，老人领着少年躲进一个山洞。", page.Html);
+        }
+
+        [Fact]
+        public void TheOtherDownloadersFetchAPage()
+        {
+            HTML处理器 处理器 = new HTML处理器();
+            处理器.url = Url + "/book/1.html";
+            Assert.Contains("清晨的雾气还没有散去", 处理器.Fix下载网页());
+            Assert.Contains("清晨的雾气还没有散去", HTML处理器.GetHtml2(Url + "/book/1.html"));
+            Assert.Equal("下载失败！", HTML处理器.GetHtml2(Url + "/book/none.html"));
+
+            WebHttp http = new WebHttp();
+            http.url = Url + "/book/3.html";
+            http.获取HTMLobjWithIE();
+            Assert.Contains("老人说这些图案", http.网页下载结果.Html);
+            Assert.Contains("老人说这些图案", new WebHttp().GetHtml(Url + "/book/3.html", linkche.Headers.GetIEHeaders()));
+        }
+
+        [Fact]
+        public void LinksAreQuotedAndMadeAbsolute()
+        {
+            string html = "<a href='a.html'>1</a><a href=b.html>2</a><img src=\"c.png\"><a href=\"/d.html\">"
+                + "<a href=\"http://x.org/e\"><a href=\"#f\"><a href=\"//cdn.org/g\">";
+            html = 网页类.修复HTML的引号(html);
+            html = 网页类.HTML相对目录转换成绝对地址(html, URL类.GetUrl当前目录("h.org:81/book/list.html?page=2"));
+            html = 网页类.HTML相对首页转换成绝对地址(html, URL类.GetUrl根目录("h.org:81/book/list.html?page=2"));
+            Assert.Equal("<a href=\"http://h.org:81/book/a.html\">1</a><a href=\"http://h.org:81/book/b.html\">2</a>"
+                + "<img src=\"http://h.org:81/book/c.png\"><a href=\"http://h.org:81/d.html\">"
+                + "<a href=\"http://x.org/e\"><a href=\"#f\"><a href=\"//cdn.org/g\">", html);
+            Assert.Equal("http://h.org/", URL类.GetUrl当前目录("http://h.org"));
+            Assert.Equal("a/b", URL类.去除首字符斜线("/a/b"));
+            Assert.Equal("<p>x</p><p>y</p>", 网页类.消除script内容和注释("<p>x</p><SCRIPT type=\"t\">var a = '<p>';\n</script><!-- c\n --><p>y</p>"));
+        }
+    }
+}
