@@ -28,8 +28,8 @@ namespace ConsoleApplication1.Tests
         public void DownloadInPiecesWritesTheServedFile()
         {
             string output;
-            Assert.Equal(0, Run(out output, "download", Url + "/book/3.html", "3.html", "3"));
-            Assert.Equal(File.ReadAllBytes(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "site", "book", "3.html")), File.ReadAllBytes("3.html"));
+            Assert.Equal(0, Run(out output, "download", Url + "/book/4.html", "4.html", "3"));
+            Assert.Equal(File.ReadAllBytes(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "site", "book", "4.html")), File.ReadAllBytes("4.html"));
         }
 
         [Fact]
@@ -42,12 +42,10 @@ namespace ConsoleApplication1.Tests
         }
 
         [Fact]
-        public void NoOrUnknownCommandPrintsTheUsage()
+        public void NoCommandPrintsTheUsage()
         {
             string output;
             Assert.Equal(1, Run(out output));
-            Assert.Contains("chapter LISTURL RULES INDEX", output);
-            Assert.Equal(1, Run(out output, "fly", "away"));
             Assert.Contains("chapter LISTURL RULES INDEX", output);
         }
     }

@@ -34,9 +34,9 @@ namespace ConsoleApplication1.Tests
         public void ChapterPrintsItsOwnLinesWithoutTheNoise()
         {
             string output;
-            Assert.Equal(0, Run(out output, "chapter", Url + "/book/index.html", "list", "2"));
-            Assert.Contains("天黑以后下起了大雨，老人领着少年躲进一个山洞。", output);
-            Assert.Contains("老人说这些图案是他年轻时候一笔一笔刻上去的。", output);
+            Assert.Equal(0, Run(out output, "chapter", Url + "/book/index.html", "list", "3"));
+            Assert.Contains("第二天雨停了，老人把一包草药交到少年的手里。", output);
+            Assert.Contains("回到村口的时候，他看见母亲正站在门前等着他。", output);
             Assert.DoesNotContain("本站最新网址", output);
             Assert.DoesNotContain("喜欢这本书", output);
             Assert.DoesNotContain("返回章节目录", output);

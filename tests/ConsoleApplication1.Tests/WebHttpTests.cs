@@ -19,9 +19,9 @@ namespace ConsoleApplication1.Tests
         [Fact]
         public void TheGbkChapterDecodes()
         {
-            网页类 page = WebHttp.获取HTMLobjWithGoogle(Url + "/book/3.html");
+            网页类 page = WebHttp.获取HTMLobjWithGoogle(Url + "/book/4.html");
             Assert.Equal(200, page.OriginalStatusCode);
-            Assert.Contains("天黑以后下起了大雨，老人领着少年躲进一个山洞。", page.Html);
+            Assert.Contains("第二天雨停了，老人把一包草药交到少年的手里。", page.Html);
         }
 
         [Fact]
@@ -34,10 +34,10 @@ namespace ConsoleApplication1.Tests
             Assert.Equal("下载失败！", HTML处理器.GetHtml2(Url + "/book/none.html"));
 
             WebHttp http = new WebHttp();
-            http.url = Url + "/book/3.html";
+            http.url = Url + "/book/4.html";
             http.获取HTMLobjWithIE();
-            Assert.Contains("老人说这些图案", http.网页下载结果.Html);
-            Assert.Contains("老人说这些图案", new WebHttp().GetHtml(Url + "/book/3.html", linkche.Headers.GetIEHeaders()));
+            Assert.Contains("回到村口的时候", http.网页下载结果.Html);
+            Assert.Contains("回到村口的时候", new WebHttp().GetHtml(Url + "/book/4.html", linkche.Headers.GetIEHeaders()));
         }
 
         [Fact]
