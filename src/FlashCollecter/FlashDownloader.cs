@@ -41,9 +41,9 @@ namespace FlashCollecter
             foreach (DownloadPiece 分块 in 分块列表)
             {
                 分块.线程对象.Join();
-                if (分块.下载超时)
-                    return false;
             }
+            if (分块列表.Exists(delegate(DownloadPiece 分块) { return 分块.下载超时; }))
+                return false;
 
             using (FileStream fs = File.Create(文件名))
             {
