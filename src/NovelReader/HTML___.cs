@@ -73,14 +73,13 @@ namespace NovelReader
                         匹配结果类 m = Matcher.MatchOne(html, 跳转链接_采集规则);
                         if (m.匹配结果内容.Length > 0)
                         {
-                            // The redirect target is lowercased before lookup and download, so the
-                            // cache key and request use the lowercased form.
-                            string url3 = m.匹配结果内容.ToLower();
+                            // The redirect target is used as found, since paths and queries can be
+                            // case-sensitive.
+                            string url3 = m.匹配结果内容;
 
                             //再看看本地缓存中是否存在，如果存在，从本地加载，如果不存在，则从远程下载
                             strFromLocalCache = 从本地缓存中取HTML(url3);
-                            // A cache hit for the redirect target is not used: html stays the
-                            // first page and url2 stays the original url.
+                            // A cache hit for the redirect target is used in place of the first page.
                             if (strFromLocalCache == null)
                             {
                                 html2 = WebHttp.获取HTMLobjWithIE(url3);
@@ -96,6 +95,11 @@ namespace NovelReader
                                 {
                                     throw new Exception("发生跳转，但是再次欲请求的网页出错！");
                                 }
+                            }
+                            else
+                            {
+                                html = strFromLocalCache;
+                                url2 = url3;
                             }
                         }
                     }
@@ -157,10 +161,11 @@ namespace NovelReader
             List<Thread> 线程列表 = new List<Thread>();
             List<HTML处理器> 处理器列表 = new List<NovelReader.HTML处理器>();
 
-            // Polls every 100 ms until any worker reports status 200 with a non-null html; with no
-            // success and no timeout this loop never exits.
+            // Polls every 100 ms until any worker reports status 200 with a non-null html, or until
+            // every worker has ended without one; then null is returned.
             while (true)
             {
+                bool 都已结束 = 处理器列表.Count == 下载线程数量 && !线程列表.Exists(delegate(Thread t) { return t.IsAlive; });
                 //判断有没有正确下载的结果
                 foreach (HTML处理器 w in 处理器列表)
                 {
@@ -170,7 +175,7 @@ namespace NovelReader
                     }
                 }
 
-                if (html != null)
+                if (html != null || 都已结束)
                 {
                     break;
                 }
@@ -235,7 +240,7 @@ namespace NovelReader
             {
                 myResponse = (HttpWebResponse)myRequest.GetResponse();
                 StatusCode = (int)myResponse.StatusCode;
-                // A non-200 response returns without calling 关闭连接, leaving the response open.
+                // A non-200 response returns at once; finally closes the connection.
                 if (StatusCode != 200) return;
 
                 responseStream = GetStream(myResponse);
@@ -246,13 +251,15 @@ namespace NovelReader
                 {
                     html = ReturnHmtlStringFromStream(myResponse, responseStream);
                 }
-                关闭连接();
             }
-            catch (WebException)
+            catch (Exception)
             {
-                // Status -1 marks a transport failure so the polling loop does not treat it as
-                // success.
+                // Status -1 marks a failed download (transport or decoding) so the polling loop
+                // does not treat it as success.
                 StatusCode = -1;
+            }
+            finally
+            {
                 关闭连接();
             }
         }
@@ -333,7 +340,7 @@ namespace NovelReader
         private static string TrimUrl(string url)
         {
             url = url.Trim();
-            if (url.IndexOf("http://", 0) != 0)
+            if (url.IndexOf("http://", 0) != 0 && url.IndexOf("https://", 0) != 0)
               url = String.Format("http://{0}", url);
             return url;
         }
@@ -369,12 +376,12 @@ namespace NovelReader
 
             string bomType = IdentifyEncoding.EncodingReadingWithlinkche.EncodingInfo(data);
             // Only when byte sniffing reports plain ASCII is the header charset trusted; big5
-            // pages instead read the charset declared inside the HTML.
+            // pages instead read the charset declared inside the HTML, or keep big5 without one.
             if (bomType == "ASCII")
             {
                 if (characterSet.ToLower().Contains("big5"))
                 {
-                    bomType = 取Html文本中的编码名(data);
+                    bomType = 取Html文本中的编码名(data) ?? characterSet;
                 }
                 else
                 {

@@ -177,10 +177,10 @@ namespace SiteThiefWeb
                 if (myResponse.Headers["Location"] != null)
                 {
                     //获取服务器重定向的目标URL
-                    string NewLocation = myResponse.Headers["Location"].ToLower();
+                    string NewLocation = myResponse.Headers["Location"];
 
                     ///如果这个URL是一个不包含有域名的URL的话
-                    if (NewLocation.Contains("http://") == false && NewLocation.Contains("https://") == false)
+                    if (NewLocation.ToLower().Contains("http://") == false && NewLocation.ToLower().Contains("https://") == false)
                     {
 
                         int index = NewLocation.IndexOf("/");
@@ -227,11 +227,15 @@ namespace SiteThiefWeb
             {
                 //处理异常情况
                 RetData.状态码 = (int)e.Status;
-                // The WebException status, not an HTTP code, is stored, and the error is thrown
-                // again as a plain Exception, so the caller's status check never sees it.
+                // The WebException status, not an HTTP code, is stored, and the message is kept in
+                // 网页访问状态, so the caller sees a failed status and gives an empty page.
                 网页访问状态 = e.Message;
                 try
                 {                    
+                    if (e.Response != null)
+                    {
+                        e.Response.Close();
+                    }
                     if (responseStream != null)
                     {
                         responseStream.Close();
@@ -246,9 +250,6 @@ namespace SiteThiefWeb
                 {
                     //nothing to 处理
                 }
-
-                //获取访问时发生的异常,比如超时等
-                throw new Exception(e.Message);
             }
 
             return RetData;
@@ -327,6 +328,10 @@ namespace SiteThiefWeb
                 {
 
                    
+                    if (e.Response != null)
+                    {
+                        e.Response.Close();
+                    }
                     if (responseStream != null)
                     {
                         responseStream.Close();
@@ -389,12 +394,12 @@ namespace SiteThiefWeb
             //----------取得网页二进制流的编码格式----------//
             string ecod = IdentifyEncoding.EncodingReadingWithlinkche.EncodingInfo(databyte);
             // Byte detection comes first; the header charset is only a fallback, and for the
-            // gb2312 case the meta charset in the page itself is searched.
+            // gb2312 case the meta charset in the page itself is searched, keeping gb2312 without one.
             if (ecod == "无法识别的编码")
             {
                 if (character.ToLower().Contains("gb2312"))
                 { 
-                       ecod = 取Html文本中的编码名(databyte); 
+                       ecod = 取Html文本中的编码名(databyte) ?? character; 
                 }
                 else
                 { 

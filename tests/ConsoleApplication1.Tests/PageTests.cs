@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using CommonCollection;
+using CommonGet;
 using ObmeTix.TemplateEngine;
 using SiteThiefWeb;
 using Xunit;
@@ -19,6 +20,16 @@ namespace ConsoleApplication1.Tests
             Assert.Contains("<li><a href=\"" + Url + "/book/2.html\">第二章 老人</a></li>", output);
             Assert.Contains("<li><a href=\"" + Url + "/book/3.html\">第三章 夜雨</a></li>", output);
             Assert.Contains("<li><a href=\"" + Url + "/book/4.html\">第四章 下山</a></li>", output);
+        }
+
+        [Fact]
+        public void PageTakesACachedJumpTarget()
+        {
+            预载页面.保存HTML文件(预载页面.转换成本地路径(Url + "/book/Index.html"), "<h1>缓存的目录</h1><ul class=\"chapters\"><li><a href=\"9.html\">九</a></li></ul>", 60);
+            string output;
+            Assert.Equal(0, Run(out output, "page", Url + "/intro.html", "list.html", "list", "jump"));
+            Assert.Contains("<title>缓存的目录</title>", output);
+            Assert.Contains("<li><a href=\"" + Url + "/book/9.html\">九</a></li>", output);
         }
 
         [Fact]

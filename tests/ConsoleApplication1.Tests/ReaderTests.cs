@@ -34,7 +34,7 @@ namespace ConsoleApplication1.Tests
         public void ChapterPrintsItsOwnLinesWithoutTheNoise()
         {
             string output;
-            Assert.Equal(0, Run(out output, "chapter", Url + "/book/index.html", "list", "3"));
+            Assert.Equal(0, Run(out output, "chapter", Url + "/book/Index.html", "list", "3"));
             Assert.Contains("第二天雨停了，老人把一包草药交到少年的手里。", output);
             Assert.Contains("回到村口的时候，他看见母亲正站在门前等着他。", output);
             Assert.DoesNotContain("本站最新网址", output);

@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using NovelReader;
 using SiteThiefWeb;
 using Xunit;
@@ -8,12 +9,20 @@ namespace ConsoleApplication1.Tests
     public class WebHttpTests : TestBase
     {
         [Fact]
-        public void ARedirectIsFollowedToTheFinalPage()
+        public void ARedirectIsFollowedAndAMissingOrEmptyPageIsEmpty()
         {
             网页类 page = WebHttp.获取HTMLobjWithIE(Url + "/redirect.html");
             Assert.Equal(302, page.OriginalStatusCode);
             Assert.Equal(200, page.RedirectStatusCode);
-            Assert.Contains("一个少年走进深山", page.Html);
+            Assert.Contains("第一章 入山", page.Html);
+
+            page = WebHttp.获取HTMLobjWithIE(Url + "/book/none.html");
+            Assert.NotEqual(200, page.RedirectStatusCode);
+            Assert.Equal("", page.Html);
+
+            page = WebHttp.获取HTMLobjWithIE(Url + "/empty.html");
+            Assert.Equal(200, page.RedirectStatusCode);
+            Assert.Equal("", page.Html);
         }
 
         [Fact]
@@ -25,11 +34,17 @@ namespace ConsoleApplication1.Tests
         }
 
         [Fact]
-        public void TheOtherDownloadersFetchAPage()
+        public async Task TheOtherDownloadersFetchAPage()
         {
             HTML处理器 处理器 = new HTML处理器();
             处理器.url = Url + "/book/1.html";
             Assert.Contains("清晨的雾气还没有散去", 处理器.Fix下载网页());
+            处理器.url = Url + "/plain.html?charset=big5";
+            Assert.Contains("A plain ASCII page.", 处理器.Fix下载网页());
+            处理器.url = Url + "/book/none.html";
+            Task<string> failed = Task.Run(() => 处理器.Fix下载网页());
+            Assert.Same(failed, await Task.WhenAny(failed, Task.Delay(10000)));
+            Assert.Null(await failed);
             Assert.Contains("清晨的雾气还没有散去", HTML处理器.GetHtml2(Url + "/book/1.html"));
             Assert.Equal("下载失败！", HTML处理器.GetHtml2(Url + "/book/none.html"));
 
