@@ -104,8 +104,9 @@ namespace ConsoleApplication1
                 + "MSIE 6.0; Windows NT 5.1; .NET CLR 1.0.3705; .NET CLR 1.1.4322;)\r\n"
                 + "Host: {2}:{3}\r\nConnection: Close\r\n\r\n", info.File, info.Body, info.Host, info.Port);//Get 头信息
             string res = GetResponse(info.Host, info.Port, body, encode); //获取源码
-            //获取响应体文本
-            res = res.Substring(res.IndexOf("\r\n\r\n") + 4);
+            //获取响应体文本; with no full response head, as when the connection failed, the body is empty
+            int p = res.IndexOf("\r\n\r\n");
+            res = p == -1 ? string.Empty : res.Substring(p + 4);
             return res;
         }
 

@@ -60,26 +60,36 @@ namespace FlashCollecter
             httpWebRequest.AddRange(开始读取位置 + 保存的块的索引位置, 结束读取位置);
             HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse();
             Stream webStream = httpWebResponse.GetResponseStream();
-            int statuscode = (int)httpWebResponse.StatusCode;
-            // Only 206 Partial Content is read; any other status leaves the piece empty but still
-            // marked complete.
-            if (statuscode == 206)
+            try
             {
-                int buflength = 4096;
-                int readLen = 0;
-                while (true)
+                int statuscode = (int)httpWebResponse.StatusCode;
+                // Only 206 Partial Content is read; any other status fails this attempt, as does a
+                // stream that ends before the range is read.
+                if (statuscode == 206)
                 {
-                    // Reads are capped at the bytes still wanted so the buffer is never overrun.
-                    if (要读取字节长度 < buflength)
+                    int buflength = 4096;
+                    int readLen = 0;
+                    while (true)
                     {
-                        buflength = 要读取字节长度;
+                        // Reads are capped at the bytes still wanted so the buffer is never overrun.
+                        if (要读取字节长度 < buflength)
+                        {
+                            buflength = 要读取字节长度;
+                        }
+                        readLen = webStream.Read(文件分块, 保存的块的索引位置, buflength);
+                        保存的块的索引位置 += readLen;
+                        要读取字节长度 -= readLen;
+                        if (!(readLen > 0 && 要读取字节长度 != 0))
+                        { break; }
                     }
-                    readLen = webStream.Read(文件分块, 保存的块的索引位置, buflength);
-                    保存的块的索引位置 += readLen;
-                    要读取字节长度 -= readLen;
-                    if (!(readLen > 0 && 要读取字节长度 != 0))
-                    { break; }
+                    if (要读取字节长度 != 0)
+                    { throw new IOException("数据流提前结束,还差 " + 要读取字节长度 + " 字节"); }
                 }
+                else
+                { throw new WebException("服务器没有返回分块,状态码 " + statuscode); }
+            }
+            finally
+            {
                 webStream.Close();
                 httpWebResponse.Close();
             }

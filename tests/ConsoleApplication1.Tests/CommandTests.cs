@@ -1,4 +1,6 @@
 using System.IO;
+using FlashCollecter;
+using WebSite;
 using Xunit;
 
 namespace ConsoleApplication1.Tests
@@ -13,6 +15,12 @@ namespace ConsoleApplication1.Tests
             Assert.Equal(0, Run(out output, "get", Url + "/intro.html"));
             Assert.StartsWith("<html>", output);
             Assert.Contains("一个少年走进深山", output);
+
+            Site site;
+            string closed = StartSite(out site);
+            site.Stop();
+            Run(out output, "get", closed + "/intro.html");
+            Assert.Equal("", output.Trim());
         }
 
         [Fact]
@@ -39,6 +47,17 @@ namespace ConsoleApplication1.Tests
             Assert.Equal(1, Run(out output, "download", Url + "/book/none.html", "none.html", "3"));
             Assert.Contains("404", output);
             Assert.False(File.Exists("none.html"));
+        }
+
+        [Fact]
+        public void APieceWhoseStreamEndsEarlyFails()
+        {
+            DownloadPiece piece = new DownloadPiece();
+            piece.Url = Url + "/book/1.html";
+            piece.结束读取位置 = 9999;
+            piece.要读取字节长度 = 10000;
+            piece.文件分块 = new byte[10000];
+            Assert.Throws<IOException>(() => piece.下载文件指定位置的byte());
         }
 
         [Fact]

@@ -91,7 +91,7 @@ namespace ConsoleApplication1.Tests
             Assert.False(Utility.ToBool("2"));
             Assert.False(Utility.ToBool(null));
             Assert.True(Utility.IsValidVariableName("_a1"));
-            Assert.False(Utility.IsValidVariableName("x"));
+            Assert.True(Utility.IsValidVariableName("x"));
             Assert.False(Utility.IsValidVariableName("1a"));
         }
     }

@@ -58,7 +58,7 @@ namespace ObmeTix.TemplateEngine
 
         /// <summary>
         /// Built once on first use under a lock, with a second null check inside the lock so only
-        /// one thread creates it.
+        /// one thread creates it; the lock is released whichever way.
         /// </summary>
         private static Regex RegExVarName
         {
@@ -67,18 +67,18 @@ namespace ObmeTix.TemplateEngine
                 if (_RegExVarName == null)
                 {
                     Monitor.Enter(_SyncObject);
-                    if (_RegExVarName == null)
+                    try
                     {
-                        try
+                        if (_RegExVarName == null)
                         {
-                            // Requires at least two characters, so a single-letter name such as
-                            // "x" is rejected.
-                            _RegExVarName = new Regex("^([_A-Za-z][_0-9A-Za-z]+)$", RegexOptions.Compiled);
+                            // A letter or underscore, then letters, digits or underscores; "x" is a
+                            // name too.
+                            _RegExVarName = new Regex("^([_A-Za-z][_0-9A-Za-z]*)$", RegexOptions.Compiled);
                         }
-                        finally
-                        {
-                            Monitor.Exit(_SyncObject);
-                        }
+                    }
+                    finally
+                    {
+                        Monitor.Exit(_SyncObject);
                     }
                 }
 
