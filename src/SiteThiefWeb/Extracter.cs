@@ -14,22 +14,22 @@ namespace SiteThiefWeb
             Dictionary<string, List<采集规则类>> 匹配别名_采集规则字典 = new Dictionary<string, List<采集规则类>>();
             // Rules with a list name are grouped by that name; the others match once against the
             // whole page.
-            foreach (采集规则类 采集偏差 in 采集规则列表)
+            foreach (采集规则类 采集规则 in 采集规则列表)
             {
-                if (采集偏差.列表名称 != null&&采集偏差.列表名称.Length>0)
+                if (采集规则.列表名称 != null&&采集规则.列表名称.Length>0)
                 {
-                    if (!匹配别名_采集规则字典.ContainsKey(采集偏差.列表名称))
+                    if (!匹配别名_采集规则字典.ContainsKey(采集规则.列表名称))
                     {
-                        List<采集规则类> lst采集偏差 = new List<采集规则类>();
-                        匹配别名_采集规则字典.Add(采集偏差.列表名称, lst采集偏差);
+                        List<采集规则类> lst采集规则 = new List<采集规则类>();
+                        匹配别名_采集规则字典.Add(采集规则.列表名称, lst采集规则);
                     }
                     // Rules sharing a list name keep their order, so each item's results come out
                     // in rule order.
-                    匹配别名_采集规则字典[采集偏差.列表名称].Add(采集偏差);
+                    匹配别名_采集规则字典[采集规则.列表名称].Add(采集规则);
                 }
                 else
                 {
-                    匹配结果类 匹配结果 = Matcher.MatchOne(html, 采集偏差);
+                    匹配结果类 匹配结果 = Matcher.MatchOne(html, 采集规则);
                     htmlres.匹配结果列表.Add(匹配结果);
                 }
             }
@@ -52,9 +52,9 @@ namespace SiteThiefWeb
                     List<匹配结果类> html匹配结果列表 = new List<匹配结果类>();
                     foreach (采集规则类 采集规则 in kv.Value)
                     {
-                        匹配结果类 tt = Matcher.MatchOne(str列表节点, 采集规则);
-                        tt.列表名 = kv.Key;
-                        html匹配结果列表.Add(tt);
+                        匹配结果类 匹配结果 = Matcher.MatchOne(str列表节点, 采集规则);
+                        匹配结果.列表名 = kv.Key;
+                        html匹配结果列表.Add(匹配结果);
                     }
                     匹配结果列表.Add(html匹配结果列表);
                 }
