@@ -249,7 +249,7 @@ namespace NovelReader
                 // result from this worker.
                 if (myResponse.ContentType.ToLower().Contains("text/html"))
                 {
-                    html = ReturnHmtlStringFromStream(myResponse, responseStream);
+                    html = ReturnHtmlStringFromStream(myResponse, responseStream);
                 }
             }
             catch (Exception)
@@ -365,7 +365,7 @@ namespace NovelReader
         /// <param name="myResponse">网络请求回应对象</param>
         /// <param name="responseStream">数据流对象</param>
         /// <returns>静态html文件</returns>
-        private string ReturnHmtlStringFromStream(System.Net.HttpWebResponse myResponse, Stream responseStream)
+        private string ReturnHtmlStringFromStream(System.Net.HttpWebResponse myResponse, Stream responseStream)
         {
             string characterSet = myResponse.CharacterSet.ToLower();//获取网页编码
             // ISO-8859-1 is treated as the server's "no charset given" default and replaced with
@@ -397,15 +397,15 @@ namespace NovelReader
         /// <summary>
         /// 对数据流
         /// </summary>
-        /// <param name="bmp">服务器请求的数据流</param>
+        /// <param name="stream">服务器请求的数据流</param>
         /// <returns>二进制字节流</returns>
-        private byte[] GetByte(Stream bmp)
+        private byte[] GetByte(Stream stream)
         {
             List<byte> lists = new List<byte>();
             while (true)
             {
                 // Reads one byte at a time until end of stream; ReadByte returns -1 at end.
-                int by = bmp.ReadByte();
+                int by = stream.ReadByte();
                 if (by == -1) break;
                 byte b = (byte)by;
                 lists.Add(b);

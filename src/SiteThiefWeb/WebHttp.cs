@@ -73,12 +73,12 @@ namespace SiteThiefWeb
         public static 网页类 获取HTMLobj(string p_url, linkche.Headers headers)
         {
             // A new instance per call keeps 网页访问状态 from mixing with other downloads.
-            WebHttp WebHttp = new WebHttp();                 
+            WebHttp webHttp = new WebHttp();                 
 
             网页类 HTMLobj = new 网页类(p_url);
 
             linkche.RetInfo info 
-                =WebHttp.GetHtmlInfo(p_url,headers);
+                =webHttp.GetHtmlInfo(p_url,headers);
             if(info.状态码==200)
             {
                 HTMLobj.RedirectStatusCode = info.状态码;
@@ -98,7 +98,7 @@ namespace SiteThiefWeb
 		            ///如果获取过程中出现301或者302访问错误的话就使用这个地址
                     //重新抓取网页,替换自动转向的网页
                     // 抓取实际的网页
-                    info = WebHttp.GetHtmlInfo(info.url, headers);
+                    info = webHttp.GetHtmlInfo(info.url, headers);
 		        }
                 HTMLobj.RedirectStatusCode = info.状态码;
 
@@ -112,7 +112,7 @@ namespace SiteThiefWeb
                 HTMLobj.Html = "";
             }
 
-            HTMLobj.网页访问状态信息 = WebHttp.网页访问状态;
+            HTMLobj.网页访问状态信息 = webHttp.网页访问状态;
 
 
             return HTMLobj;
@@ -212,7 +212,7 @@ namespace SiteThiefWeb
                 // but still counts as a success.
                 if (myResponse.ContentType.ToLower().Contains("text/html"))
                 {
-                    html = ReturnHmtlStringFromStream(myResponse, responseStream);                    
+                    html = ReturnHtmlStringFromStream(myResponse, responseStream);                    
                 }
                 RetData.Html = html;
 
@@ -310,7 +310,7 @@ namespace SiteThiefWeb
 
                 if (myResponse.ContentType.ToLower().Contains("text/html"))
                 {
-                    html = ReturnHmtlStringFromStream(myResponse,responseStream);
+                    html = ReturnHtmlStringFromStream(myResponse,responseStream);
                 }
                 
 
@@ -377,7 +377,7 @@ namespace SiteThiefWeb
         /// <param name="myResponse"></param>
         /// <param name="responseStream"></param>
         /// <returns></returns>
-        string ReturnHmtlStringFromStream(HttpWebResponse myResponse, Stream responseStream)
+        string ReturnHtmlStringFromStream(HttpWebResponse myResponse, Stream responseStream)
         {
             string character = myResponse.CharacterSet.ToLower();//从网页头部获取
             //-----如果报头没有说明网页代码的属性的话
@@ -441,16 +441,16 @@ namespace SiteThiefWeb
         /// <summary>
         /// 取流中的所有HTML数据
         /// </summary>
-        /// <param name="bmp"></param>
+        /// <param name="stream"></param>
         /// <returns></returns>
-        byte[] GetByte(Stream bmp)
+        byte[] GetByte(Stream stream)
         {
             List<byte> databyete = new List<byte>();
             while (true)
             {
                 // Reads one byte at a time until ReadByte returns -1 at the end of the stream; an
                 // empty body gives an empty array.
-                int n = bmp.ReadByte();
+                int n = stream.ReadByte();
                 if (n == -1) { break; }
                 byte p = (byte)n;
                 databyete.Add(p);                
@@ -471,19 +471,19 @@ namespace SiteThiefWeb
             // "charset=" marker, whatever the real encoding is.
             System.Text.Encoding c = System.Text.Encoding.GetEncoding(936);//采用中文编码转换
 
-            string hm = c.GetString(data);
+            string strHtml = c.GetString(data);
 
-            int i3 = hm.IndexOf("charset=");
+            int charsetIndex = strHtml.IndexOf("charset=");
             string code = null;
             // A match at position 0 is treated as not found, and null is returned when there is no
             // charset; 8 is the length of "charset=".
-            if (i3 > 0)
+            if (charsetIndex > 0)
             {
-                i3 += 8;
+                charsetIndex += 8;
                 // The name ends at the first space, quote, semicolon or '>'; for charset=utf-8" it
                 // gives "utf-8".
-                int endCode = hm.IndexOfAny(new char[] { ' ', '\"', ';', '>', '\'' }, i3);
-                code = hm.Substring(i3, endCode - i3);
+                int endCode = strHtml.IndexOfAny(new char[] { ' ', '\"', ';', '>', '\'' }, charsetIndex);
+                code = strHtml.Substring(charsetIndex, endCode - charsetIndex);
             }
 
             return code;
