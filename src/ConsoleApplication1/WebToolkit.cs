@@ -9,8 +9,7 @@ namespace ConsoleApplication1
         //分析URL
         private static UrlInfo ParseURL(string url)
         {
-            UrlInfo URLData;
-            URLData = new UrlInfo();
+            UrlInfo URLData = new UrlInfo();
             string[] s = null;
             URLData.Host = "";
             URLData.Port = 80;
@@ -121,8 +120,7 @@ namespace ConsoleApplication1
                 + "Content-Type: application/x-www-form-urlencoded\r\n"
                 + "Accept-Language: zh-cn\r\nConnection: close\r\n\r\n{4}", info.File, info.Host, info.Port, info.Body.Length, info.Body);
             // The full response, headers included, is returned.
-            string res = GetResponse(info.Host, info.Port, body, encode);
-            return res;
+            return GetResponse(info.Host, info.Port, body, encode);
         }
         private struct UrlInfo
         {///Url信息

@@ -36,14 +36,12 @@ namespace NovelReader
 
             Html信息容器 html信息容器 = Extracter.Extract(html2, 采集规则类列表);
 
-            string html3 = Templater.GetHtml(html信息容器, html);
-            return html3;
+            return Templater.GetHtml(html信息容器, html);
         }
 
         public static string 取模版html(string 模版文件名)
         {
-            string 模版 = System.IO.File.ReadAllText(Environment.CurrentDirectory + "\\Template\\" + 模版文件名, Encoding.UTF8);
-            return 模版;
+            return System.IO.File.ReadAllText(Environment.CurrentDirectory + "\\Template\\" + 模版文件名, Encoding.UTF8);
         }
 
         /// <summary>
@@ -159,7 +157,7 @@ namespace NovelReader
 
             //正在下载的线程
             List<Thread> 线程列表 = new List<Thread>();
-            List<HTML处理器> 处理器列表 = new List<NovelReader.HTML处理器>();
+            List<HTML处理器> 处理器列表 = new List<HTML处理器>();
 
             // Polls every 100 ms until any worker reports status 200 with a non-null html, or until
             // every worker has ended without one; then null is returned.
@@ -407,11 +405,9 @@ namespace NovelReader
                 // Reads one byte at a time until end of stream; ReadByte returns -1 at end.
                 int by = stream.ReadByte();
                 if (by == -1) break;
-                byte b = (byte)by;
-                lists.Add(b);
+                lists.Add((byte)by);
             }
-            byte[] data = lists.ToArray();
-            return data;
+            return lists.ToArray();
         }
 
         private string 取Html文本中的编码名(Byte[] data)
@@ -497,7 +493,7 @@ namespace NovelReader
             string ContentText = "";
 
             int UseingPosition2 = UseingPosition;//使用中的章节下标
-            string url = 章节列表[UseingPosition2]["Url"].ToString().Trim();
+            string url = 章节列表[UseingPosition2]["Url"].Trim();
             string FilePath = 预载页面.转换成本地路径(url);
             //如果存在返回，取本地缓存
             if (System.IO.File.Exists(FilePath))
@@ -510,7 +506,7 @@ namespace NovelReader
             if (UseingPosition2 < 章节列表.Length)
             {
                 //获取当前章节的下一章
-                url = 章节列表[UseingPosition2]["Url"].ToString().Trim();
+                url = 章节列表[UseingPosition2]["Url"].Trim();
                 FilePath = 预载页面.转换成本地路径(url);
 
                 if (System.IO.File.Exists(FilePath))
@@ -532,7 +528,7 @@ namespace NovelReader
             if (UseingPosition2 >= 0)
             { 
                 //获取当前章节的上一章
-                url = 章节列表[UseingPosition2]["Url"].ToString().Trim();
+                url = 章节列表[UseingPosition2]["Url"].Trim();
                 FilePath = 预载页面.转换成本地路径(url);
 
                 if (System.IO.File.Exists(FilePath))

@@ -63,8 +63,7 @@ namespace NovelReader
             
             // Content is split on exact "<br />" only; other line-break spellings stay inside one
             // piece.
-            string[] strList = html.Split(new string[] { "<br />" },StringSplitOptions.RemoveEmptyEntries);
-            return strList;
+            return html.Split(new string[] { "<br />" },StringSplitOptions.RemoveEmptyEntries);
         }
         private static string 正则替换指定字符(string html,string 正则,string 替换字符)
         {

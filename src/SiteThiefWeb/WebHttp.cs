@@ -30,9 +30,7 @@ namespace SiteThiefWeb
             // came from that site's own pages.
             header.Referer = URL类.GetUrl根目录(url);//将源地址根目录添加到头部来源
             //下载页面
-            网页类 HTMLobj = 获取HTMLobj(url, header);
-
-            return HTMLobj;
+            return 获取HTMLobj(url, header);
         }
 
         /// <summary>
@@ -58,9 +56,7 @@ namespace SiteThiefWeb
             // Sends the same IE header set as 获取HTMLobjWithIE but sets no Referer.
             linkche.Headers header = linkche.Headers.GetIEHeaders();           
 
-            网页类 HTMLobj = 获取HTMLobj(p_url, header);
-
-            return HTMLobj;
+            return 获取HTMLobj(p_url, header);
         }
 
 
@@ -428,8 +424,7 @@ namespace SiteThiefWeb
                 responseStream = new GZipStream(myResponse.GetResponseStream(), CompressionMode.Decompress);                
             }else if(myResponse.ContentEncoding.ToLower()=="deflate")
             {
-                DeflateStream zipStream = new DeflateStream(myResponse.GetResponseStream(), CompressionMode.Decompress);
-                responseStream = zipStream;
+                responseStream = new DeflateStream(myResponse.GetResponseStream(), CompressionMode.Decompress);
             }else
             {
                 responseStream = myResponse.GetResponseStream();
@@ -445,19 +440,16 @@ namespace SiteThiefWeb
         /// <returns></returns>
         byte[] GetByte(Stream stream)
         {
-            List<byte> databyete = new List<byte>();
+            List<byte> databyte = new List<byte>();
             while (true)
             {
                 // Reads one byte at a time until ReadByte returns -1 at the end of the stream; an
                 // empty body gives an empty array.
                 int n = stream.ReadByte();
                 if (n == -1) { break; }
-                byte p = (byte)n;
-                databyete.Add(p);                
+                databyte.Add((byte)n);
             }
-            byte[] databyte = databyete.ToArray();
-
-            return databyte;
+            return databyte.ToArray();
         }
 
         /// <summary>
